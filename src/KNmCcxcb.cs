@@ -90,25 +90,17 @@ namespace KNmCcxcbBD
                     return data;
             }
             catch (FaultException ex) { throw new COMException(ex.Message); }
-            catch (CommunicationException)
+            catch (CommunicationException ex)
             {
-                // The call is retried only once. If the retry fails, the exception leaves this
-                // catch block as it is, without being wrapped in a COMException.
+                // The delta is not sent again, as the server may have applied it before the
+                // failure. The session is rebuilt for the next call and the failure is reported.
                 InicializaServer();
-                object data = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (data == null)
-                    return DBNull.Value;
-                else
-                    return data;
+                throw new COMException(ex.GetType().FullName + Message);
             }
-            catch (TimeoutException)
+            catch (TimeoutException tex)
             {
                 InicializaServer();
-                object data = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (data == null)
-                    return DBNull.Value;
-                else
-                    return data;
+                throw new COMException(tex.GetType().FullName + Message);
             }
             catch (Exception ex) { throw new COMException(ex.GetType().FullName + ex.Message); }
         }
@@ -257,7 +249,10 @@ namespace KNmCcxcbBD
             g_valueB = valueB;
 
             //Cargamos el proxy dependiendo de la información del fichero de cpnfiguración
+            IKNmCcxcbWCF previous = com;
             com = new ServiceWrapper<IKNmCcxcbWCF>(valueA, valueB).Channel;
+            // The channel replaced here, such as the failed one before a reconnect, is released.
+            if (previous != null) ((IClientChannel)previous).Abort();
         }
 
         /// <summary>
@@ -411,25 +406,17 @@ namespace KNmCcxcbBD
                 return tmp;
             }
             catch (FaultException ex) { throw new COMException(ex.Message); }
-            catch (CommunicationException)
+            catch (CommunicationException ex)
             {
-                // The SQL statement runs a second time after a new login. If the first attempt
-                // reached the server before the failure, the statement may take effect twice.
+                // The statement is not run again, as it may have taken effect before the failure.
+                // The session is rebuilt for the next call and the failure is reported.
                 InicializaServer();
-                object[] param = (object[])pDataIN;
-                object[] pDataOUT2;
-                int tmp2 = com.EjecutarSQL(param, out pDataOUT2, out pStError);
-                pDataOUT = pDataOUT2;
-                return tmp2;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
-            catch (TimeoutException)
+            catch (TimeoutException tex)
             {
                 InicializaServer();
-                object[] param = (object[])pDataIN;
-                object[] pDataOUT2;
-                int tmp3 = com.EjecutarSQL(param, out pDataOUT2, out pStError);
-                pDataOUT = pDataOUT2;
-                return tmp3;
+                throw new COMException(tex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex) { throw new COMException(ex.GetType().FullName + "  " + ex.Message); }
 

@@ -208,7 +208,7 @@ public class KNmCcxcbTests : IDisposable
     }
 
     // Under Mono a restarted server makes the next call on the old channel fail at once with a
-    // TimeoutException, which these three methods retry.
+    // TimeoutException, on which these three methods rebuild the session.
     [Fact]
     public void DroppedSessionReconnectsAndReplaysLogin()
     {
