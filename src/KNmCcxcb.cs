@@ -47,8 +47,8 @@ namespace KNmCcxcbBD
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_configFile;
+        string g_endpointName;
 
         public KNmCcxcb()
         {
@@ -62,7 +62,7 @@ namespace KNmCcxcbBD
             // Rebuilds the channel from the values kept by the last Set_Appserver and logs in
             // again with the input kept by the last ProgramLogin. Both must have run once, or the
             // replay works on null values.
-            Set_Appserver(this.g_valueA, this.g_valueB);
+            Set_Appserver(this.g_configFile, this.g_endpointName);
             
             // A return of 1 is treated as a failed login and surfaces the server's error text as a
             // COMException. ProgramLogin returns 0 on a communication failure or timeout, so that
@@ -245,8 +245,8 @@ namespace KNmCcxcbBD
         /// <param name="valueB">Endpoint del enlace</param>
         public void Set_Appserver(String valueA, string valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_configFile = valueA;
+            g_endpointName = valueB;
 
             //Cargamos el proxy dependiendo de la información del fichero de cpnfiguración
             IKNmCcxcbWCF previous = com;
