@@ -136,16 +136,16 @@ namespace KNmCcxcbBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object tmp2 = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref param2, ref OwnerData);
+                object tmp = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref param2, ref OwnerData);
                 Params = "";
-                return tmp2;
+                return tmp;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object tmp3 = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref param2, ref OwnerData);
+                object tmp = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref param2, ref OwnerData);
                 Params = "";
-                return tmp3;
+                return tmp;
             }
             catch (Exception ex) { throw new COMException(ex.GetType().FullName + ex.Message); }
 
@@ -365,8 +365,7 @@ namespace KNmCcxcbBD
             try
             {
                 object[] param = (object[])pDataIN;
-                int tmp = com.GenerarRMT(param);
-                return tmp;
+                return com.GenerarRMT(param);
             }
             catch (FaultException ex) { throw new COMException(ex.Message); }
             catch (CommunicationException ex) { throw new COMException(ex.GetType().FullName + "  " + Message); }
