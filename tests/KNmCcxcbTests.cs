@@ -218,13 +218,13 @@ public class KNmCcxcbTests : IDisposable
         int count;
         object parameters = DBNull.Value;
         object ownerData = null;
-        Action[] retried =
+        Action[] reconnecting =
         {
             () => provider.AS_ApplyUpdates("P", null, 0, out count, ref ownerData),
             () => provider.AS_GetRecords("P", 0, out count, 0, "", ref parameters, ref ownerData),
             () => bridge.EjecutarSQL(new object[] { "SQL" }, out dataOut, out error),
         };
-        foreach (Action call in retried)
+        foreach (Action call in reconnecting)
         {
             RestartServer();
             Assert.Equal("No licence is available for program \"NM001\"", Assert.Throws<COMException>(call).Message);
